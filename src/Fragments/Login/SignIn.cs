@@ -108,7 +108,7 @@ namespace PELDERIX.Mobile.Fragments.Login
 
             mAccount.SaveAccount(cust[0].ID_Customer, cust[0].Nama, tlp, pass, Engine.ToBoolean(cust[0].IsAllowCash), Engine.ToBoolean(cust[0].IsAllowCredit));
 
-            Intent intent = new Intent(this, typeof(Fragments.Base));
+            Intent intent = new Intent(this, typeof(Fragments.Base.Dashboard));
             StartActivity(intent);
         }
 

@@ -117,9 +117,9 @@ namespace PELDERIX.Mobile.Fragments.Login
 			}
 			// The account is saved only after SignUp has returned true, and it saves the same id
 			// that SignUp accepted.
-			Base.mAccount.SaveAccount (id_customer, username, mTlp, password, true, true);
+			PELDERIX.Mobile.Base.mAccount.SaveAccount (id_customer, username, mTlp, password, true, true);
 
-			Intent act = new Intent (this, typeof(Base));
+			Intent act = new Intent (this, typeof(Base.Dashboard));
 			this.StartActivity (act);
 		
 		}

@@ -12,7 +12,6 @@ namespace PELDERIX.Mobile.Fragments.Taxi
     using System.Threading.Tasks;
     using Android.Widget;
     using PELDERIX.Mobile.Base;
-    using PELDERIX.Mobile.Dialogs;
     using PELDERIX.Mobile.Fragments.Base;
     using PELDERIX.Mobile.Fragments.Dialogs;
     using PELDERIX.Mobile.Fragments.Dialogs.Progress;
@@ -27,7 +26,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             }
 
             private FragmentActivity mActivity;
-            private TaxiBooking mBooking;
+            private Base.TaxiBooking mBooking;
             public TimeLimit mLimitBooking;
             public event EventHandlerResult OnResult;
             private bool IsConfirm;
@@ -37,7 +36,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             public async Task GenerateBooking(FragmentActivity activity, Base.TaxiFind taxiFind, TaxiResultSelected taxiResultSelected, TaxiPassenger[] taxiPassengerColl, TaxiTarif[] taxiTarifColl, double totTarif)
             {
                 mActivity = activity;
-                mBooking = new TaxiBooking();
+                mBooking = new Base.TaxiBooking();
                 mBooking.TaxiFind = taxiFind;
                 mBooking.TaxiResultSelected = taxiResultSelected;
                 mBooking.TaxiPassengerColl = taxiPassengerColl;
@@ -88,7 +87,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             }
 
             //Make HD
-            private object[] GetHD(TaxiResult taxiResult1, TaxiResult taxiResult2, double totTarif)
+            private object[] GetHD(Base.TaxiResult taxiResult1, Base.TaxiResult taxiResult2, double totTarif)
             {
                 var tblName = "dtHD";
                 var dt = new DataTable(tblName);

@@ -1,4 +1,4 @@
-namespace PELDERIX.Mobile.Fragments.Taxi
+namespace PELDERIX.Mobile.Booking
 {
     using PELDERIX.Mobile.Base;
     using PELDERIX.Mobile.Fragments.Base;
@@ -8,7 +8,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
     using System.Threading.Tasks;
     using System.IO;
     using Android.Util;
-    using Base;
+    using PELDERIX.Mobile.Fragments.Taxi.Base;
 
     public class BookingHistory
     {
@@ -288,7 +288,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
                 total2 = Engine.ToDouble(rowHD["Total2"]);
             }
 
-            Base.TaxiFind taxiFind = new Base.TaxiFind();
+            TaxiFind taxiFind = new TaxiFind();
             taxiFind.IsRoundTrip = IsRoundTrip;
 
             taxiFind.Date1 = tgl1;
@@ -390,9 +390,9 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             return taxiPassengerColl;
         }
-        private object[] GetTaxiTarif(Base.TaxiFind taxiFind, TaxiResultSelected taxiResultSelected, double tarifDiff)
+        private object[] GetTaxiTarif(TaxiFind taxiFind, TaxiResultSelected taxiResultSelected, double tarifDiff)
         {
-            Tarif tarif = new Tarif(taxiFind, taxiResultSelected);
+            Fragments.Taxi.Tarif tarif = new Fragments.Taxi.Tarif(taxiFind, taxiResultSelected);
             return tarif.GetTarif(tarifDiff);
         }
         private TaxiResult GetTaxiResult(DateTime jamBerangkat, string driver, string vehicle, string platNo, double total, string id_rs_detail_item)

@@ -31,7 +31,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             mTaxiTarifColl = new TaxiTarif[max + 1]; //+Tambahan
 
-            TaxiResult result = mTaxiResultSelected.TaxiResult1;
+            Base.TaxiResult result = mTaxiResultSelected.TaxiResult1;
             string dari = mTaxiFind.Id_From_Kode;
             string ke = mTaxiFind.Id_To_Kode;
             string tarifName = dari + " - " + ke;
@@ -55,7 +55,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             return new object[] { mTaxiTarifColl, mTotTarif };
         }
-        private double AddTarif(TaxiResult taxiResult, string rute)
+        private double AddTarif(Base.TaxiResult taxiResult, string rute)
         {
             double tarifTanpaPajak = 0;
 

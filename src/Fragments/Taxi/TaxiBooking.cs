@@ -11,6 +11,7 @@ using Android.Widget;
 using PELDERIX.Mobile.Adapter;
 using PELDERIX.Mobile.Booking;
 using PELDERIX.Mobile.Base;
+using PELDERIX.Mobile.Fragments.Taxi.Base;
 
 using Newtonsoft.Json;
 
@@ -23,7 +24,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
     [Activity(Label = "Booking", Icon = "@drawable/icon")]
     public class TaxiBooking : FragmentActivity
     {
-        private TaxiFind mTaxiFind;
+        private Base.TaxiFind mTaxiFind;
         private TaxiResultSelected mTaxiResultSelected;
         private TaxiPassenger[] mTaxiPassengerColl;
         private TaxiTarif[] mTaxiTarifColl;
@@ -59,7 +60,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             
             // Get
-            mTaxiFind = JsonConvert.DeserializeObject<TaxiFind>(Intent.GetStringExtra("mTaxiFind"));
+            mTaxiFind = JsonConvert.DeserializeObject<Base.TaxiFind>(Intent.GetStringExtra("mTaxiFind"));
             // Every extra arrives as JSON. A missing extra gives null, which Newtonsoft cannot
             // deserialize, so the caller must always send all five.
             mTaxiResultSelected = JsonConvert.DeserializeObject<TaxiResultSelected>(Intent.GetStringExtra("mTaxiResultSelected"));

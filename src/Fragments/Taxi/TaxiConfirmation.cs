@@ -10,8 +10,8 @@ using Android.Widget;
 
 using PELDERIX.Mobile.Adapter;
 using PELDERIX.Mobile.Base;
+using PELDERIX.Mobile.Fragments.Taxi.Base;
 using PELDERIX.Mobile.Booking;
-using PELDERIX.Mobile.Dialogs;
 using PELDERIX.Mobile.Fragments.Dialogs.Progress;
 
 using Newtonsoft.Json;
@@ -25,7 +25,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
     [Activity(Label = "Confirmation", Icon = "@drawable/icon")]
     public class TaxiConfirmation : FragmentActivity
     {
-        private TaxiFind mTaxiFind;
+        private Base.TaxiFind mTaxiFind;
         private TaxiResultSelected mTaxiResultSelected;
         private TaxiPassenger[] mTaxiPassengerColl;
         private ListView listViewRute, listViewPassenger;
@@ -56,7 +56,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             txtNext.Click += btnNext_Click;
 
             // get
-            mTaxiFind = JsonConvert.DeserializeObject<TaxiFind>(Intent.GetStringExtra("mTaxiFind"));
+            mTaxiFind = JsonConvert.DeserializeObject<Base.TaxiFind>(Intent.GetStringExtra("mTaxiFind"));
             mTaxiResultSelected = JsonConvert.DeserializeObject<TaxiResultSelected>(Intent.GetStringExtra("mTaxiResultSelected"));
 
             Load();

@@ -25,7 +25,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
     [Activity(Label = "Confirm Payment", Icon = "@drawable/icon")]
     public class TaxiPayComplete : FragmentActivity
     {
-        public TaxiBooking mBooking;
+        public Base.TaxiBooking mBooking;
         public DataBank mDataBank;
         TextView txtStatus;
         LinearLayout pnInfoGeneral, pnLine1;
@@ -71,7 +71,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             // Both "mBooking" and "mDataBank" extras are required. StartLimitPay and OnComplete
             // dereference them.
-            mBooking = JsonConvert.DeserializeObject<TaxiBooking>(Intent.GetStringExtra("mBooking"));
+            mBooking = JsonConvert.DeserializeObject<Base.TaxiBooking>(Intent.GetStringExtra("mBooking"));
             mDataBank = JsonConvert.DeserializeObject<DataBank>(Intent.GetStringExtra("mDataBank"));
 
             btnComplete = FindViewById<Button>(Resource.Id.btnComplete);

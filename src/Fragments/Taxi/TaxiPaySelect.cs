@@ -199,7 +199,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         {
             if (IsFromBooking)
             {
-                Intent intent = new Intent(this, typeof(Fragments.Base));
+                Intent intent = new Intent(this, typeof(Fragments.Base.Dashboard));
                 intent.SetFlags(ActivityFlags.ClearTop);
                 StartActivity(intent);
             }

@@ -8,6 +8,7 @@ using Android.Widget;
 
 using PELDERIX.Mobile;
 using PELDERIX.Mobile.Base;
+using PELDERIX.Mobile.Fragments.Base;
 using PELDERIX.Mobile.Fragments.Taxi;
 using PELDERIX.Mobile.Fragments.Dialogs.Picker;
 

@@ -9,6 +9,7 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using PELDERIX.Mobile.Adapter;
 using PELDERIX.Mobile.Base;
+using PELDERIX.Mobile.Fragments.Base;
 
 namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 {

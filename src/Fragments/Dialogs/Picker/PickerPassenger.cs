@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 using PELDERIX.Mobile.Fragments.Taxi.Base;
 using PELDERIX.Mobile.Base;
+using PELDERIX.Mobile.Fragments.Base;
 using PELDERIX.Mobile.Adapter;
 
 namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
