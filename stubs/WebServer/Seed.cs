@@ -1,5 +1,5 @@
 // Stand-in for the company's web server and its database: the schedule data it is seeded with
-// (seed.json: vehicles, drivers, and the routes between the app's area ids with their daily
+// (seed.json: the customers it starts with, vehicles, drivers, and the routes between the app's area ids with their daily
 // departures and fares).
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,7 @@ namespace WebServer
 {
     public class Seed
     {
+        public List<Server.Customer> Customers;
         public List<Kendaraan> Vehicles;
         public List<Driver> Drivers;
         public List<Route> Routes;

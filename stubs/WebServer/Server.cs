@@ -29,6 +29,8 @@ namespace WebServer
             public string Nama;
             public string Pass;
             public string Tlp;
+            public bool IsAllowCash = true;
+            public bool IsAllowCredit = true;
         }
 
         public class Payment
@@ -81,6 +83,8 @@ namespace WebServer
             mConsole = console;
             mSeed = seed;
             mDepartures = seed.Routes.SelectMany(r => r.Departures).ToDictionary(d => d.ID);
+            foreach (Customer customer in seed.Customers)
+                mCustomers.Add(customer.ID_Customer, customer);
         }
 
         /// <summary>
@@ -127,7 +131,7 @@ namespace WebServer
                 var c = await Body<Customer>(req);
                 lock (mLock)
                     return Json(mCustomers.Values.Where(x => x.Tlp == c.Tlp && x.Pass == c.Pass)
-                        .Select(x => new { x.ID_Customer, x.Nama, IsAllowCash = true, IsAllowCredit = true }).ToList());
+                        .Select(x => new { x.ID_Customer, x.Nama, x.IsAllowCash, x.IsAllowCredit }).ToList());
             });
             app.MapPost("/customer/verification", async (HttpRequest req) =>
             {
