@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.Globalization;
+using System.Threading.Tasks;
 
 using Android.App;
 using Android.Content;
@@ -8,16 +10,18 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
+using Newtonsoft.Json;
+
 using PELDERIX.Mobile.Base;
 using PELDERIX.Mobile.Fragments.Base;
 
 namespace PELDERIX.Mobile
 {
     /// <summary>
-    /// Helpers every screen shares: the log, messages, field checks, list sizing, conversions and
-    /// the reference lookups.
+    /// Helpers every screen shares: the log, messages, field checks, list sizing, conversions, the
+    /// web server's files and the reference lookups.
     /// </summary>
-    public static partial class Engine
+    public static class Engine
     {
         public static void SetProgress(string msg)
         {
@@ -169,6 +173,45 @@ namespace PELDERIX.Mobile
         public static string GetDateFormat(DateTime date)
         {
             return date.ToString("ddd, dd MMM yyyy");
+        }
+
+        /// <summary>
+        /// Uploads the tables, as one DataSet's JSON (what mAccount.Read reads back), as the file
+        /// folder/filename on the web server; true when the server takes it.
+        /// </summary>
+        public static async Task<bool> UploadWebServer(string folder, string filename, DataTable[] tables)
+        {
+            try
+            {
+                var ds = new DataSet();
+                foreach (DataTable table in tables)
+                {
+                    ds.Tables.Add(table.Copy());
+                }
+                string text = await SQL.Send(folder + "/" + Uri.EscapeDataString(filename), JsonConvert.SerializeObject(ds));
+                return JsonConvert.DeserializeObject<bool>(text);
+            }
+            catch (Exception ex)
+            {
+                SetProgress("#ERROR (UploadWebServer) : " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The text of the file folder/filename on the web server; "" when it can't be had.
+        /// </summary>
+        public static async Task<string> DownloadWebServer(string folder, string filename)
+        {
+            try
+            {
+                return await SQL.Send(folder + "/" + Uri.EscapeDataString(filename), null);
+            }
+            catch (Exception ex)
+            {
+                SetProgress("#ERROR (DownloadWebServer) : " + ex.Message);
+                return "";
+            }
         }
 
         public static DataArea GetArea(string id_area)
