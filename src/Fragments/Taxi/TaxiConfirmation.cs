@@ -89,15 +89,13 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         }
         private void AddPassenger()
         {
-            // At most three passenger slots are filled. A TotPassenger above 3 leaves null
-            // entries, and IsValid would then throw on them.
+            // One passenger slot per seat.
             int totPassenger = mTaxiFind.TotPassenger;
             mTaxiPassengerColl = new TaxiPassenger[totPassenger];
             // Each slot starts with the placeholder name "Fill Passenger" and "-" as phone, to be
             // filled in through the passenger adapter.
-            if (totPassenger > 0) mTaxiPassengerColl.SetValue(AddPassenger(1, "1", "Fill Passenger", "-", "", "", "", ""), 0);
-            if (totPassenger > 1) mTaxiPassengerColl.SetValue(AddPassenger(2, "1", "Fill Passenger", "-", "", "", "", ""), 1);
-            if (totPassenger > 2) mTaxiPassengerColl.SetValue(AddPassenger(3, "1", "Fill Passenger", "-", "", "", "", ""), 2);
+            for (int no = 1; no <= totPassenger; no++)
+                mTaxiPassengerColl.SetValue(AddPassenger(no, "1", "Fill Passenger", "-", "", "", "", ""), no - 1);
         }
         /// <summary>
         /// Name and phone are trimmed, so null arguments throw. The address fields are stored as

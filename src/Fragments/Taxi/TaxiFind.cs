@@ -379,7 +379,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
                 Engine.SetProgress("#C2 : " + date1.ToString("yy-MM-dd"));
                 DateTime date2 = Engine.ToDateTime(txtDate2.Text.Trim());
                 Engine.SetProgress("#C3 : " + date2.ToString("yy-MM-dd"));
-                if (date1 > date2)
+                if (date1.Date > date2.Date)
                 {
                     Engine.SetProgress("#C4");
                     SetStatus("Maaf, tanggal pulang tidak bisa lebih kecil dari tanggal berangkat !");
