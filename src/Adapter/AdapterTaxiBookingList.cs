@@ -274,6 +274,7 @@ namespace PELDERIX.Mobile.Adapter
                 if (success)
                 {
                     bookingClass.bookingList.BookingStatus.Status = TaxiBookingStatus.StatusEnum.Payment;
+                    bookingClass.bookingList.BookingStatus.StatusDesc = "Waiting Ticket";
                     var color = "#1ba0e2";
                     SetStatusColor(bookingClass.txtStatus, txtLimit, color);
                     bookingClass.txtStatus.Text = "Waiting Ticket";
@@ -282,6 +283,7 @@ namespace PELDERIX.Mobile.Adapter
                 else
                 {
                     bookingClass.bookingList.BookingStatus.Status = TaxiBookingStatus.StatusEnum.Expired;
+                    bookingClass.bookingList.BookingStatus.StatusDesc = "Booking Expired";
                     SetStatusColor(bookingClass.txtStatus, txtLimit, "#f34646");
                     bookingClass.txtStatus.Text = "Booking Expired";
                     txtLimit.Text = "";
@@ -344,8 +346,8 @@ namespace PELDERIX.Mobile.Adapter
         }
         /// <summary>
         /// On success this marks the booking Issud and, in BookingStatus mode, opens the ticket
-        /// screen. IsApproveEnd makes this run once per booking row, so the ticket screen does not
-        /// open twice.
+        /// screen. IsApproveEnd makes this run once per booking row, and only the first row of a
+        /// booking to end opens the ticket, so the ticket screen does not open twice.
         /// </summary>
         private void PayApproveEnd(TimeLimit timeLimit, TextView txtLimit, bool success, string msg)
         {
@@ -359,11 +361,13 @@ namespace PELDERIX.Mobile.Adapter
                     if (bookingClass.IsApproveEnd) return;
 
                     txtLimit.Visibility = ViewStates.Gone;
+                    var isIssued = bookingClass.bookingList.BookingStatus.Status == TaxiBookingStatus.StatusEnum.Issud;
                     bookingClass.bookingList.BookingStatus.Status = TaxiBookingStatus.StatusEnum.Issud;
+                    bookingClass.bookingList.BookingStatus.StatusDesc = "E-Ticket Issud";
                     var color = "#00a651";
                     SetStatusColor(bookingClass.txtStatus, txtLimit, color);
 
-                    if (mActivityMode == ActivityMode.BookingStatus)
+                    if (mActivityMode == ActivityMode.BookingStatus && !isIssued)
                     {
                         var intent = new Intent(mActivity, typeof(TaxiTicket));
                         intent.PutExtra("mBooking", JsonConvert.SerializeObject(bookingClass.bookingList.BookingData));

@@ -142,7 +142,7 @@ namespace PELDERIX.Mobile.Tests
                 FillPassenger(i, "Penumpang" + i, "0813" + i, returnDate.HasValue ? 2 : 1);
             Phone.Tap("txtNext");
             Phone.Tap("btnBooking");
-            Phone.Wait(1.5);
+            Phone.Wait(2);
             return Regex.Matches(ServerLog.ToString(), "Booking (\\d+) by").Last().Groups[1].Value;
         }
     }

@@ -1,0 +1,81 @@
+using System;
+
+using Android.Widget;
+using Xunit;
+
+namespace PELDERIX.Mobile.Tests
+{
+    public class PassengerTests : PhoneTest
+    {
+        [Fact]
+        public void EditedPassengersOpenTheReview()
+        {
+            SignUp();
+            Find(2);
+            Phone.Tap("tvNama", 1);
+            Phone.Tap("imgEdit", 1);
+            Phone.Tap("txtGender");
+            Phone.Tap("item_gender", 2);
+            Phone.Type("txtNama", "Siti");
+            Phone.Type("txtTlp", "0813");
+            Phone.Tap("txtJamPrev");
+            Phone.SetTime(9, 30);
+            Phone.Type("txtTujuan", "Jl. Mawar");
+            Phone.Tap("btnSave");
+            Assert.Equal("Ny. Siti", Phone.Find<TextView>("txtPassenger").Text);
+            Phone.Tap("imgEdit", 1);
+            Assert.Equal("09:30", Phone.Find<TextView>("txtJamPrev").Text);
+            Phone.Back();
+
+            Phone.Tap("txtNext");
+            Assert.Contains("Please fill data passenger (2) !", Screen);
+            Phone.Tap("OK");
+            FillPassenger(2, "Budi", "0814");
+            Phone.Tap("txtNext");
+
+            Assert.Equal("== Booking ==", Title);
+            Assert.Matches("tvNoBus: Ny. Siti\\s+tvUserName: 0813\\s+tvRoute: Bandara : 09:30 \\(BDR\\) > Jl. Mawar \\(TRS\\)", Screen);
+            Assert.Matches("tvNoBus: Tn. Budi\\s+tvUserName: 0814", Screen);
+        }
+
+        [Fact]
+        public void PassengerStaysUnfilledUntilEveryAddressIsGiven()
+        {
+            SignUp();
+            Find();
+            Phone.Tap("tvNama", 1);
+            Phone.Tap("imgEdit", 1);
+            Phone.Type("txtNama", "Siti");
+            Phone.Type("txtTlp", "0813");
+            Phone.Tap("btnSave");
+            Assert.Contains("btnSave: SAVE", Screen);
+
+            Phone.Back();
+            Assert.Equal("Tn. Fill Passenger", Phone.Find<TextView>("txtPassenger").Text);
+        }
+
+        [Fact]
+        public void RoundTripPassengerGetsTheReturnAddressesAndAirportTime()
+        {
+            SignUp();
+            Find(1, DateTime.Today.AddDays(2));
+            Phone.Tap("tvNama", 1);
+            Phone.Tap("tvNama", 1);
+            Phone.Tap("imgEdit", 1);
+            Phone.Type("txtNama", "Siti");
+            Phone.Type("txtTlp", "0813");
+            Phone.Type("txtTujuan", "Jl. Mawar", 1);
+            Phone.Type("txtJemput", "Hotel Melati", 2);
+            Phone.Tap("txtJamPrev", 2);
+            Phone.SetTime(18, 5);
+            Phone.Tap("btnSave");
+            Phone.Tap("imgEdit", 1);
+            Assert.Equal("18:05", Phone.Find<TextView>("txtJamPrev", 2).Text);
+            Phone.Back();
+            Phone.Tap("txtNext");
+
+            Assert.Contains("tvRoute: Bandara (BDR) > Jl. Mawar (TRS)", Screen);
+            Assert.Contains("tvRoute2: Hotel Melati (TRS) > Bandara : 18:05 (BDR)", Screen);
+        }
+    }
+}
