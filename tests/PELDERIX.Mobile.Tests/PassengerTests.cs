@@ -55,6 +55,27 @@ namespace PELDERIX.Mobile.Tests
         }
 
         [Fact]
+        public void EverySeatGetsAPassengerSlot()
+        {
+            SignUp();
+            Phone.Tap("btnFindTaxi");
+            Phone.Tap("txtFrom");
+            Phone.Tap("item_area", 1);
+            Phone.Tap("pnAll");
+            foreach (string count in new[] { "txtAdult", "txtChildren" })
+            {
+                Phone.Tap(count);
+                Phone.Tap("imgUp");
+                Phone.Tap("imgUp");
+                Phone.Tap("btnSave");
+            }
+            Phone.Tap("btnFind");
+            Phone.Tap("tvNama", 1);
+
+            Assert.Equal("4.", Phone.Find<TextView>("txtNo", 4).Text);
+        }
+
+        [Fact]
         public void RoundTripPassengerGetsTheReturnAddressesAndAirportTime()
         {
             SignUp();
