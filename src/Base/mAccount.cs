@@ -7,8 +7,8 @@ using Newtonsoft.Json;
 namespace PELDERIX.Mobile.Base
 {
     /// <summary>
-    /// The signed-in customer, kept in the app's files folder between starts, and the file helpers
-    /// the booking files use.
+    /// The signed-in customer, kept with the phone and password it signed in with in the app's
+    /// files folder between starts, and the file helpers the booking files use.
     /// </summary>
     public static class mAccount
     {
@@ -16,8 +16,6 @@ namespace PELDERIX.Mobile.Base
 
         public static string mId_Customer = "";
         public static string mNama = "";
-        public static string mTlp = "";
-        public static string mPass = "";
         public static bool IsAllowCash;
         public static bool IsAllowCredit;
 
@@ -25,8 +23,6 @@ namespace PELDERIX.Mobile.Base
         {
             mId_Customer = id_customer;
             mNama = nama;
-            mTlp = tlp;
-            mPass = pass;
             IsAllowCash = isAllowCash;
             IsAllowCredit = isAllowCredit;
 
@@ -44,8 +40,6 @@ namespace PELDERIX.Mobile.Base
                 var account = JsonConvert.DeserializeObject<string[]>(File.ReadAllText(Path.Combine(GetFolderDef(), FileAccount)));
                 mId_Customer = account[0];
                 mNama = account[1];
-                mTlp = account[2];
-                mPass = account[3];
                 IsAllowCash = Engine.ToBoolean(account[4]);
                 IsAllowCredit = Engine.ToBoolean(account[5]);
                 return mId_Customer != "";
