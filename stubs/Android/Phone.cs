@@ -574,18 +574,6 @@ namespace Android.Host
                 }
             }
 
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (IsCurrent)
-                {
-                    d(state);
-                    return;
-                }
-                var done = new ManualResetEventSlim();
-                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
-                done.Wait();
-            }
-
             public override SynchronizationContext CreateCopy()
             {
                 return this;
