@@ -44,27 +44,31 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            // Text and handlers are set only when a row is newly inflated; a recycled convertView
-            // is returned unchanged and keeps the text and tag of the row it was built for.
-            if (view == null)
+            var isNew = view == null;
+            // A recycled convertView is filled again for this position; only a newly inflated row
+            // gets the click handlers, so a tap selects once.
+            if (isNew)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.Item_Select_Area, parent, false);
-                TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
-                TextView tId = view.FindViewById<TextView>(Resource.Id.item_area_id);
-                TextView tArea = view.FindViewById<TextView>(Resource.Id.item_area);
-                TextView tKeterangan = view.FindViewById<TextView>(Resource.Id.item_keterangan);
+            }
+            TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
+            TextView tId = view.FindViewById<TextView>(Resource.Id.item_area_id);
+            TextView tArea = view.FindViewById<TextView>(Resource.Id.item_area);
+            TextView tKeterangan = view.FindViewById<TextView>(Resource.Id.item_keterangan);
 
-                var m = Base.mSettings.mDataArea[position];
-                // Shows a one-based row number, e.g. position 0 displays "1".
-                tNo.Text = (position + 1).ToString().Trim();
-                tId.Text = m.Id_Area;
-                tArea.Text = m.Area;
-                tKeterangan.Text = m.Keterangan;
-                tNo.Clickable = tArea.Clickable = tKeterangan.Clickable = true;
+            var m = Base.mSettings.mDataArea[position];
+            // Shows a one-based row number, e.g. position 0 displays "1".
+            tNo.Text = (position + 1).ToString().Trim();
+            tId.Text = m.Id_Area;
+            tArea.Text = m.Area;
+            tKeterangan.Text = m.Keterangan;
+            tNo.Clickable = tArea.Clickable = tKeterangan.Clickable = true;
 
-                // The position is kept in each view's Tag so the one shared click handler can find
-                // which row was tapped.
-                tArea.Tag = tKeterangan.Tag = tNo.Tag = position;
+            // The position is kept in each view's Tag so the one shared click handler can find
+            // which row was tapped.
+            tArea.Tag = tKeterangan.Tag = tNo.Tag = position;
+            if (isNew)
+            {
                 tNo.Click += SelectArea;
                 tArea.Click += SelectArea;
                 tKeterangan.Click += SelectArea;

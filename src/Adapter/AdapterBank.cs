@@ -44,30 +44,34 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            // Rows are filled only on first inflation; a recycled convertView keeps the texts and
-            // tags of the row it was created for.
-            if (view == null)
+            var isNew = view == null;
+            // A recycled convertView is filled again for this position; only a newly inflated row
+            // gets the click handlers, so a tap selects once.
+            if (isNew)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.Item_Select_Bank, parent, false);
-                TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
-                TextView tId = view.FindViewById<TextView>(Resource.Id.item_bank_id);
-                TextView tBank = view.FindViewById<TextView>(Resource.Id.item_bank);
-                TextView tNoRekening = view.FindViewById<TextView>(Resource.Id.item_bank_norekening);
-                TextView tPemilik = view.FindViewById<TextView>(Resource.Id.item_bank_pemilik);
+            }
+            TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
+            TextView tId = view.FindViewById<TextView>(Resource.Id.item_bank_id);
+            TextView tBank = view.FindViewById<TextView>(Resource.Id.item_bank);
+            TextView tNoRekening = view.FindViewById<TextView>(Resource.Id.item_bank_norekening);
+            TextView tPemilik = view.FindViewById<TextView>(Resource.Id.item_bank_pemilik);
 
-                var m = Base.mSettings.mDataBank[position];
-                tNo.Text = (position + 1).ToString().Trim();
-                tId.Text = m.Id_Bank;
-                tBank.Text = m.Bank;
-                tNoRekening.Text = m.NoRekening;
-                tPemilik.Text = m.Pemilik; 
-                // Unlike the area and gender rows, the id field is clickable here too, so all five
-                // fields select the bank.
-                tId.Clickable = tNo.Clickable = tBank.Clickable = tNoRekening.Clickable = tPemilik.Clickable = true;
+            var m = Base.mSettings.mDataBank[position];
+            tNo.Text = (position + 1).ToString().Trim();
+            tId.Text = m.Id_Bank;
+            tBank.Text = m.Bank;
+            tNoRekening.Text = m.NoRekening;
+            tPemilik.Text = m.Pemilik; 
+            // Unlike the area and gender rows, the id field is clickable here too, so all five
+            // fields select the bank.
+            tId.Clickable = tNo.Clickable = tBank.Clickable = tNoRekening.Clickable = tPemilik.Clickable = true;
 
-                // Each field carries the row position so SelectBank can look up the entry after a
-                // tap.
-                tId.Tag = tNo.Tag = tBank.Tag = tNoRekening.Tag = tPemilik.Tag = position;
+            // Each field carries the row position so SelectBank can look up the entry after a
+            // tap.
+            tId.Tag = tNo.Tag = tBank.Tag = tNoRekening.Tag = tPemilik.Tag = position;
+            if (isNew)
+            {
                 tId.Click += SelectBank;
                 tNo.Click += SelectBank;
                 tBank.Click += SelectBank;

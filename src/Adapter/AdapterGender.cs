@@ -44,25 +44,29 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            // Content and handlers are set only for newly inflated rows; a recycled view keeps the
-            // content and tag it was created with.
-            if (view == null)
+            var isNew = view == null;
+            // A recycled convertView is filled again for this position; only a newly inflated row
+            // gets the click handlers, so a tap selects once.
+            if (isNew)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.Item_Select_Gender, parent, false);
-                TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
-                TextView tId = view.FindViewById<TextView>(Resource.Id.item_gender_id);
-                TextView tGender = view.FindViewById<TextView>(Resource.Id.item_gender);
-                TextView tKeterangan = view.FindViewById<TextView>(Resource.Id.item_keterangan);
+            }
+            TextView tNo = view.FindViewById<TextView>(Resource.Id.item_no);
+            TextView tId = view.FindViewById<TextView>(Resource.Id.item_gender_id);
+            TextView tGender = view.FindViewById<TextView>(Resource.Id.item_gender);
+            TextView tKeterangan = view.FindViewById<TextView>(Resource.Id.item_keterangan);
 
-                var m = Base.mSettings.mDataGender[position];
-                tNo.Text = (position + 1).ToString().Trim();
-                tId.Text = m.Id_Gender;
-                tGender.Text = m.Gender;
-                tKeterangan.Text = m.Keterangan;
-                // The id field is neither clickable nor tagged, so taps on it do not select.
-                tNo.Clickable = tGender.Clickable = tKeterangan.Clickable = true;
+            var m = Base.mSettings.mDataGender[position];
+            tNo.Text = (position + 1).ToString().Trim();
+            tId.Text = m.Id_Gender;
+            tGender.Text = m.Gender;
+            tKeterangan.Text = m.Keterangan;
+            // The id field is neither clickable nor tagged, so taps on it do not select.
+            tNo.Clickable = tGender.Clickable = tKeterangan.Clickable = true;
 
-                tGender.Tag = tKeterangan.Tag = tNo.Tag = position;
+            tGender.Tag = tKeterangan.Tag = tNo.Tag = position;
+            if (isNew)
+            {
                 tNo.Click += SelectGender;
                 tGender.Click += SelectGender;
                 tKeterangan.Click += SelectGender;

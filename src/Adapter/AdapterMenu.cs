@@ -34,8 +34,8 @@ namespace PELDERIX.Mobile.Adapter
                                     {   
                                         Resource.Drawable.icons_user,
                                         Resource.Drawable.icons_time,
-                                        Resource.Drawable.icons_info,
-                                        Resource.Drawable.icons_contact
+                                        Resource.Drawable.icons_contact,
+                                        Resource.Drawable.icons_info
                                     };
 
         private List<Contact> _contactList;

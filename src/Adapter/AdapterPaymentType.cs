@@ -35,12 +35,12 @@ namespace PELDERIX.Mobile.Adapter
             var isAllowCredit = Base.mAccount.IsAllowCredit;
             for (int i = 0; i < dataPaymentTypeColl.Count; i++)
             {
-                // Ids are compared before trimming, so an id with spaces such as " 2" is not
-                // filtered out.
-                if (dataPaymentTypeColl[i].Id_Payment_Type == "2" && !isAllowCash)
+                // Ids are compared after trimming, so an id with spaces such as " 2" is filtered
+                // out too.
+                if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "2" && !isAllowCash)
                     continue;
 
-                if (dataPaymentTypeColl[i].Id_Payment_Type == "3" && !isAllowCredit)
+                if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "3" && !isAllowCredit)
                     continue;
 
                 scndx += 1;
@@ -53,10 +53,10 @@ namespace PELDERIX.Mobile.Adapter
             var j = 0;
             for (int i = 0; i < dataPaymentTypeColl.Count; i++)
             {
-                if (dataPaymentTypeColl[i].Id_Payment_Type == "2" && !isAllowCash)
+                if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "2" && !isAllowCash)
                     continue;
 
-                if (dataPaymentTypeColl[i].Id_Payment_Type == "3" && !isAllowCredit)
+                if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "3" && !isAllowCredit)
                     continue;
 
                 // Copies are stored with trimmed ids, so later switches and displays see the bare
@@ -92,41 +92,45 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            // Rows are filled only on first inflation; a recycled view keeps the content and tag
-            // of the row it was built for.
-            if (view == null)
+            var isNew = view == null;
+            // A recycled convertView is filled again for this position; only a newly inflated row
+            // gets the click handlers, so a tap selects once.
+            if (isNew)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.Item_Payment_Type, parent, false);
                 Engine.SetProgress("#E1");
-                TextView tPaymentTypeKode = view.FindViewById<TextView>(Resource.Id.item_sale_tanggal);
-                TextView tPaymentTypeName = view.FindViewById<TextView>(Resource.Id.item_stock_alamat);
-                TextView tPaymentTypeKeterangan = view.FindViewById<TextView>(Resource.Id.item_sale_tenggat);
-                ImageView ivPaymentTypeIcon = view.FindViewById<ImageView>(Resource.Id.item_paymentType_icon);
-                Engine.SetProgress("#E2");
-                var m = mDataPaymentTypeColl[position];
-                tPaymentTypeKode.Text = m.Id_Payment_Type;
-                tPaymentTypeName.Text = m.Nama;
-                tPaymentTypeKeterangan.Text = m.Keterangan;
-                Engine.SetProgress("#E3");
-                // Ids other than "1", "2" or "3" get no icon set.
-                switch (m.Id_Payment_Type)
-                {
-                    case "1":
-                        ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_price_tag);
-                        break;
-                    case "2":
-                        ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_price);
-                        break;
-                    case "3":
-                        ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_profit);
-                        break;
-                }
+            }
+            TextView tPaymentTypeKode = view.FindViewById<TextView>(Resource.Id.item_sale_tanggal);
+            TextView tPaymentTypeName = view.FindViewById<TextView>(Resource.Id.item_stock_alamat);
+            TextView tPaymentTypeKeterangan = view.FindViewById<TextView>(Resource.Id.item_sale_tenggat);
+            ImageView ivPaymentTypeIcon = view.FindViewById<ImageView>(Resource.Id.item_paymentType_icon);
+            Engine.SetProgress("#E2");
+            var m = mDataPaymentTypeColl[position];
+            tPaymentTypeKode.Text = m.Id_Payment_Type;
+            tPaymentTypeName.Text = m.Nama;
+            tPaymentTypeKeterangan.Text = m.Keterangan;
+            Engine.SetProgress("#E3");
+            // Ids other than "1", "2" or "3" get no icon set.
+            switch (m.Id_Payment_Type)
+            {
+                case "1":
+                    ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_price_tag);
+                    break;
+                case "2":
+                    ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_price);
+                    break;
+                case "3":
+                    ivPaymentTypeIcon.SetImageResource(Resource.Drawable.icons_profit);
+                    break;
+            }
 
-                tPaymentTypeKode.Clickable = tPaymentTypeName.Clickable = tPaymentTypeKeterangan.Clickable = ivPaymentTypeIcon.Clickable = true;
+            tPaymentTypeKode.Clickable = tPaymentTypeName.Clickable = tPaymentTypeKeterangan.Clickable = ivPaymentTypeIcon.Clickable = true;
 
-                // The icon also carries the position, so both TextViews and the ImageView can
-                // trigger selection.
-                tPaymentTypeKode.Tag = tPaymentTypeName.Tag = tPaymentTypeKeterangan.Tag = ivPaymentTypeIcon.Tag = position;
+            // The icon also carries the position, so both TextViews and the ImageView can
+            // trigger selection.
+            tPaymentTypeKode.Tag = tPaymentTypeName.Tag = tPaymentTypeKeterangan.Tag = ivPaymentTypeIcon.Tag = position;
+            if (isNew)
+            {
                 tPaymentTypeKode.Click += SelectPaymentType;
                 tPaymentTypeName.Click += SelectPaymentType;
                 tPaymentTypeKeterangan.Click += SelectPaymentType;

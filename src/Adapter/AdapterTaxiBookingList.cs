@@ -61,12 +61,13 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var view = convertView;
-            // A row is filled and wired only when it is first inflated. A recycled convertView is
-            // returned unchanged, so it keeps the booking, the countdown and the position tags
-            // from the row it was built for.
-            if (view == null)
+            // A row is filled and wired only when it is first inflated, and runs the countdown of
+            // its booking. So a recycled convertView is returned unchanged only when it was built
+            // for this position, which its Tag holds; any other position gets a new row.
+            if (view == null || (int)view.Tag != position)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.TaxiBookingListRow, parent, false);
+                view.Tag = position;
                 var txtNo = view.FindViewById<TextView>(Resource.Id.txtNo);
                 var txtRute = view.FindViewById<TextView>(Resource.Id.txtRute);
                 var txtRuteInfo = view.FindViewById<TextView>(Resource.Id.txtRuteInfo);

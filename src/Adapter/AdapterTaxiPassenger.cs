@@ -47,30 +47,34 @@ namespace PELDERIX.Mobile.Adapter
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var view = convertView;
-            // Rows are built only when first inflated, so a recycled view keeps the passenger and
-            // the tags it was first given.
-            if (view == null)
+            var isNew = view == null;
+            // A recycled convertView is filled again for this position; only a newly inflated row
+            // gets the click handlers, so a tap edits once.
+            if (isNew)
             {
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.TaxiPassengerRow, parent, false);
-                var txtNo = view.FindViewById<TextView>(Resource.Id.txtNo);
-                var txtPassenger = view.FindViewById<TextView>(Resource.Id.txtPassenger);
-                var txtPassRute = view.FindViewById<TextView>(Resource.Id.txtPassRute);
-                var imgEdit = view.FindViewById<ImageView>(Resource.Id.imgEdit);
-                var item = mTaxiPassengerColl[position];
-                SetPassengerInfo(txtNo, txtPassenger, txtPassRute, item);
-                // Read-only rows get no tags, click handlers or holder, so they can never be
-                // edited.
-                if (IsReadOnly) imgEdit.Visibility = ViewStates.Gone;
-                else
+            }
+            var txtNo = view.FindViewById<TextView>(Resource.Id.txtNo);
+            var txtPassenger = view.FindViewById<TextView>(Resource.Id.txtPassenger);
+            var txtPassRute = view.FindViewById<TextView>(Resource.Id.txtPassRute);
+            var imgEdit = view.FindViewById<ImageView>(Resource.Id.imgEdit);
+            var item = mTaxiPassengerColl[position];
+            SetPassengerInfo(txtNo, txtPassenger, txtPassRute, item);
+            // Read-only rows get no tags, click handlers or holder, so they can never be
+            // edited.
+            if (IsReadOnly) imgEdit.Visibility = ViewStates.Gone;
+            else
+            {
+                txtPassenger.Tag = txtPassRute.Tag = imgEdit.Tag = txtNo.Tag = position;
+                txtPassenger.Clickable = txtPassRute.Clickable = imgEdit.Clickable = txtNo.Clickable = true;
+                if (isNew)
                 {
-                    txtPassenger.Tag = txtPassRute.Tag = imgEdit.Tag = txtNo.Tag = position;
-                    txtPassenger.Clickable = txtPassRute.Clickable = imgEdit.Clickable = txtNo.Clickable = true;
                     imgEdit.Click += EditPassenger2;
                     txtNo.Click += EdiPassenger1; txtPassenger.Click += EdiPassenger1; txtPassRute.Click += EdiPassenger1;
-                    var textViewHolder = new TextViewHolder();
-                    textViewHolder.txtNo = txtNo; textViewHolder.txtPassenger = txtPassenger; textViewHolder.txtTlp = txtPassRute;
-                    mTextViewHolder[position] = textViewHolder;
                 }
+                var textViewHolder = new TextViewHolder();
+                textViewHolder.txtNo = txtNo; textViewHolder.txtPassenger = txtPassenger; textViewHolder.txtTlp = txtPassRute;
+                mTextViewHolder[position] = textViewHolder;
             }
             return view;
         }

@@ -93,11 +93,13 @@ namespace PELDERIX.Mobile.Adapter
             var data = mDataColl[position];
 
             var view = convertView;
-            if (view == null)
+            // Each position has its own layout resource and holds what the user typed, so a
+            // convertView is reused only when it was inflated for the same position, which its
+            // Tag holds.
+            if (view == null || (int)view.Tag != position)
             {
-                // Each position has its own layout resource, so a convertView is reused only when
-                // it was inflated for the same position's layout.
                 view = mActivity.LayoutInflater.Inflate(data.ResId, parent, false);
+                view.Tag = position;
 
                 var txtRute = view.FindViewById<TextView>(Resource.Id.txtRute);
                 var txtRuteInfo = view.FindViewById<TextView>(Resource.Id.txtRuteInfo);

@@ -54,51 +54,51 @@ namespace PELDERIX.Mobile.Adapter
         {
             var view = convertView;
 
+            // A recycled convertView is filled again for this position, so rows may be swapped
+            // between positions.
             if (view == null)
             {
-                // All content is set only when the view is inflated; a recycled view keeps what it
-                // showed before, so rows must not be swapped between positions.
                 view = convertView ?? mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiRute, parent, false);
-                var tvRute = view.FindViewById<TextView>(Resource.Id.tvRute);
-                var tvJam = view.FindViewById<TextView>(Resource.Id.tvTanggal);
-                var tvVehicle = view.FindViewById<TextView>(Resource.Id.tvIP);
-                var tvPrice = view.FindViewById<TextView>(Resource.Id.tvStatus);
-                var imag = view.FindViewById<ImageView>(Resource.Id.imgIcon);
-
-                //1 kali Perjalanan
-                var taxiResult = mTaxiResultSelected.TaxiResult1;
-                var alamatFrom = mTaxiFind.Id_From_Kode;
-                var alamatTo = mTaxiFind.Id_To_Kode;
-                var rute = alamatFrom + " - " + alamatTo;
-                var tanggal = mTaxiFind.Date1;
-
-                //2 kali Perjalanan
-                if (position == 1)
-                {
-                    // The return row needs TaxiResult2 and Date2 filled in, and reverses the
-                    // route.
-                    taxiResult = mTaxiResultSelected.TaxiResult2;
-                    rute = alamatTo + " - " + alamatFrom;
-                    tanggal = mTaxiFind.Date2;
-                    // Only the return row changes its icon; the outbound keeps the layout's
-                    // default.
-                    imag.SetImageResource(Resource.Drawable.ic_sync1);
-                }
-
-                var item = taxiResult;
-                var jamVehicle = item.JamBerangkat.ToString("HH:mm") + " | " + item.Vehicle.ToUpper();
-                var price = item.Tarif.ToString("#,##0");
-
-                tvRute.Text = rute;
-                // Day and month names come from the current culture.
-                tvJam.Text = tanggal.ToString("dddd, dd MMMM yyyy");
-                tvVehicle.Text = jamVehicle;
-                tvPrice.Text = price;
-
-                // Hiding is one-way; nothing makes the price visible again.
-                if (!IsShowPrice)
-                    tvPrice.Visibility = ViewStates.Gone;
             }
+            var tvRute = view.FindViewById<TextView>(Resource.Id.tvRute);
+            var tvJam = view.FindViewById<TextView>(Resource.Id.tvTanggal);
+            var tvVehicle = view.FindViewById<TextView>(Resource.Id.tvIP);
+            var tvPrice = view.FindViewById<TextView>(Resource.Id.tvStatus);
+            var imag = view.FindViewById<ImageView>(Resource.Id.imgIcon);
+
+            //1 kali Perjalanan
+            var taxiResult = mTaxiResultSelected.TaxiResult1;
+            var alamatFrom = mTaxiFind.Id_From_Kode;
+            var alamatTo = mTaxiFind.Id_To_Kode;
+            var rute = alamatFrom + " - " + alamatTo;
+            var tanggal = mTaxiFind.Date1;
+
+            //2 kali Perjalanan
+            if (position == 1)
+            {
+                // The return row needs TaxiResult2 and Date2 filled in, and reverses the
+                // route.
+                taxiResult = mTaxiResultSelected.TaxiResult2;
+                rute = alamatTo + " - " + alamatFrom;
+                tanggal = mTaxiFind.Date2;
+                // Only the return row changes its icon; the outbound keeps the layout's
+                // default.
+                imag.SetImageResource(Resource.Drawable.ic_sync1);
+            }
+
+            var item = taxiResult;
+            var jamVehicle = item.JamBerangkat.ToString("HH:mm") + " | " + item.Vehicle.ToUpper();
+            var price = item.Tarif.ToString("#,##0");
+
+            tvRute.Text = rute;
+            // Day and month names come from the current culture.
+            tvJam.Text = tanggal.ToString("dddd, dd MMMM yyyy");
+            tvVehicle.Text = jamVehicle;
+            tvPrice.Text = price;
+
+            // Hiding is one-way; nothing makes the price visible again.
+            if (!IsShowPrice)
+                tvPrice.Visibility = ViewStates.Gone;
 
             return view;
         }

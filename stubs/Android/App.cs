@@ -42,6 +42,11 @@ namespace Android.App
 
         public virtual Intent Intent { get; set; }
 
+        public bool IsFinishing
+        {
+            get { return IsFinished; }
+        }
+
         public virtual IWindowManager WindowManager
         {
             get { return new WindowManagerImpl(); }
@@ -160,7 +165,7 @@ namespace Android.App
         internal readonly Activity Owner;
         internal View Content;
         internal Action Dismissed;
-        internal bool IsShowing;
+        internal bool IsShowing, Cancelable = true;
         readonly Window mWindow = new Window();
 
         public Dialog(Context context)
@@ -416,6 +421,16 @@ namespace Android.Host
         internal Activity Attached;
         Dialog mDialog;
 
+        /// <summary>
+        /// Kept for the app; this stand-in never recreates an activity, so it changes nothing.
+        /// </summary>
+        public bool RetainInstance { get; set; }
+
+        /// <summary>
+        /// False: back closes the dialog no more.
+        /// </summary>
+        public bool Cancelable { get; set; } = true;
+
         public virtual Dialog Dialog
         {
             get { return mDialog; }
@@ -472,6 +487,7 @@ namespace Android.Host
             OnStart();
             Dialog dialog = mDialog;
             dialog.Dismissed = () => OnDismiss(dialog);
+            dialog.Cancelable = Cancelable;
             dialog.Show();
         }
     }

@@ -143,7 +143,10 @@ namespace Android.Host
             {
                 Dialog dialog = TopDialog();
                 if (dialog != null)
-                    dialog.Dismiss();
+                {
+                    if (dialog.Cancelable)
+                        dialog.Dismiss();
+                }
                 else if (Top != null)
                     Top.OnBackPressed();
             });

@@ -121,10 +121,12 @@ namespace Android.Views
         {
         }
 
-        internal void PerformClick()
+        public bool PerformClick()
         {
-            if (mClick != null)
-                mClick(this, EventArgs.Empty);
+            if (mClick == null)
+                return false;
+            mClick(this, EventArgs.Empty);
+            return true;
         }
 
         internal void OnFocusChanged(bool hasFocus)

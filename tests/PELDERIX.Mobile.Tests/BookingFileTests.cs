@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 using Newtonsoft.Json;
@@ -71,6 +72,20 @@ namespace PELDERIX.Mobile.Tests
 
             string kode = Server.Issue(id).Split(' ').Last();
             Assert.Equal(id + " Issud E-Ticket Issud" + total + " " + kode, (await Statuses())[1]);
+        }
+
+        [Fact]
+        public async Task BookingListLeavesOutAFileThatStaysUnreadableAndIsEmptyWithoutTheServer()
+        {
+            string id = Book();
+            string file = await Engine.DownloadWebServer("booking/read", id + ".txt");
+            var upload = await new HttpClient().PostAsync(mSettings.mWebServer + "booking/1" + id + ".txt", new StringContent(file.Replace("\"dtDT\":[", "\"dtDT\":[1,")));
+            Assert.Equal("true", await upload.Content.ReadAsStringAsync());
+
+            Assert.StartsWith(id + " Booking", Assert.Single(await Statuses()));
+
+            Server.Stop();
+            Assert.Empty(await Statuses());
         }
 
         static async Task<DataSet> Download(string id)

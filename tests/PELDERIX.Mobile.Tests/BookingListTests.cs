@@ -1,7 +1,11 @@
 using System;
+using System.Data;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 
 using Android.Widget;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace PELDERIX.Mobile.Tests
@@ -51,6 +55,24 @@ namespace PELDERIX.Mobile.Tests
             Assert.Equal("E-Ticket Issud", Text("txtGrandStatus"));
             Phone.Tap("txtRute", 1);
             Assert.Equal(kode, Text("txtKodeBooking"));
+        }
+
+        [Fact]
+        public async Task RecycledRowShowsAndOpensItsOwnBooking()
+        {
+            string id = Book();
+            DataSet file = JsonConvert.DeserializeObject<DataSet>(await Engine.DownloadWebServer("booking/read", id + ".txt"));
+            file.Tables["dtHD"].Rows[0]["TglLimit"] = DateTime.Now.AddMinutes(-1);
+            Assert.True(await Engine.UploadWebServer("booking", "1" + id + ".txt", file.Tables.Cast<DataTable>().ToArray()));
+            Phone.Back();
+            Phone.Tap("btnBookingList");
+            Phone.Wait(2);
+            Assert.Equal("Booking Expired", Text("txtGrandStatus"));
+
+            var row = Recycle("listViewBooking", 0, 1);
+            Assert.Equal("Waiting Payment |", row.FindViewById<TextView>(Resource.Id.txtGrandStatus).Text);
+            Tap(row, Resource.Id.txtRute);
+            Assert.Equal("No. Booking : " + id.Substring(4, 10), Text("txtStatusBooking"));
         }
 
         [Fact]

@@ -120,6 +120,27 @@ namespace PELDERIX.Mobile.Tests
             Phone.Tap("txtInfants");
             Phone.Tap("imgDown");
             Assert.Equal("0", Phone.Find<Android.Widget.TextView>("txtCount").Text);
+            Phone.Type("txtCount", "");
+            Phone.Tap("imgUp");
+            Assert.Equal("1", Phone.Find<Android.Widget.TextView>("txtCount").Text);
+            Phone.Type("txtCount", "");
+            Phone.Tap("btnSave");
+            Assert.Contains("txtInfants: 0", Screen);
+
+            Phone.Tap("txtChildren");
+            Phone.Type("txtCount", "7");
+            Phone.Tap("btnSave");
+            Assert.Contains("txtChildren: 3", Screen);
+        }
+
+        [Fact]
+        public void RecycledAreaRowShowsAndSelectsItsOwnArea()
+        {
+            Phone.Tap("txtTo");
+            var row = Recycle("listViewArea", 0, 2);
+            Assert.Equal("Terminal Utara", row.FindViewById<Android.Widget.TextView>(Resource.Id.item_area).Text);
+            Tap(row, Resource.Id.item_area);
+            Assert.Contains("txtTo: Terminal Utara", Screen);
         }
     }
 }

@@ -76,6 +76,29 @@ namespace PELDERIX.Mobile.Tests
         }
 
         [Fact]
+        public void RecycledRowsShowAndEditTheirOwnLegPassengerGenderAndAddress()
+        {
+            SignUp();
+            Find(2, DateTime.Today.AddDays(2));
+            Phone.Tap("tvNama", 1);
+            Phone.Tap("tvNama", 1);
+            Assert.Equal("TRS - BDR", Recycle("listViewRute", 0, 1).FindViewById<TextView>(Resource.Id.tvRute).Text);
+
+            var row = Recycle("listViewPassenger", 0, 1);
+            Assert.Equal("2.", row.FindViewById<TextView>(Resource.Id.txtNo).Text);
+            Tap(row, Resource.Id.imgEdit);
+            Assert.Equal("2", Phone.Find<TextView>("txtNo").Text);
+
+            Phone.Tap("txtGender");
+            row = Recycle("listViewGender", 0, 2);
+            Assert.Equal("Nn.", row.FindViewById<TextView>(Resource.Id.item_gender).Text);
+            Tap(row, Resource.Id.item_gender);
+            Assert.Equal("Nn.", Phone.Find<TextView>("txtGender").Text);
+
+            Assert.Equal("Kepulangan", Recycle("listPassengerAddress", 0, 1).FindViewById<TextView>(Resource.Id.txtRuteInfo).Text);
+        }
+
+        [Fact]
         public void RoundTripPassengerGetsTheReturnAddressesAndAirportTime()
         {
             SignUp();

@@ -47,6 +47,20 @@ namespace PELDERIX.Mobile.Tests
             AssertWaitingTicket();
         }
 
+        [Fact]
+        public void RecycledRowsShowAndSelectTheirOwnPaymentTypeAndBank()
+        {
+            Book();
+            var row = Recycle("listViewPaymentType", 2, 0);
+            Assert.Equal("TRANSFER", row.FindViewById<TextView>(Resource.Id.item_stock_alamat).Text);
+            Tap(row, Resource.Id.item_stock_alamat);
+
+            row = Recycle("listViewBank", 0, 2);
+            Assert.Equal("Bank BNI", row.FindViewById<TextView>(Resource.Id.item_bank).Text);
+            Tap(row, Resource.Id.item_bank);
+            Assert.Equal("Bank BNI", Phone.Find<TextView>("txtBank").Text);
+        }
+
         [Theory]
         [InlineData(2, "CASH")]
         [InlineData(3, "KREDIT")]

@@ -80,6 +80,28 @@ namespace PELDERIX.Mobile.Tests
             Phone.Tap("btnSignIn");
         }
 
+        /// <summary>
+        /// Asks the adapter of the shown list with this id for row `to`, handing it the row it
+        /// builds for `from`, as a scrolled ListView hands back a row it recycles; returns the row.
+        /// </summary>
+        protected Android.Views.View Recycle(string listId, int from, int to)
+        {
+            var list = Phone.Find<Android.Widget.ListView>(listId);
+            Android.Views.View row = null;
+            Phone.Top.RunOnUiThread(() => row = list.Adapter.GetView(to, list.Adapter.GetView(from, null, list), list));
+            Phone.Wait(0);
+            return row;
+        }
+
+        /// <summary>
+        /// Taps the view with this id in a row that Recycle returned.
+        /// </summary>
+        protected void Tap(Android.Views.View row, int id)
+        {
+            Phone.Top.RunOnUiThread(() => row.FindViewById<Android.Views.View>(id).PerformClick());
+            Phone.Wait(0);
+        }
+
         protected string SmsCode(string tlp)
         {
             return Regex.Matches(ServerLog.ToString(), "SMS to " + tlp + ": kode verifikasi (\\d+)").Last().Groups[1].Value;

@@ -92,7 +92,8 @@ namespace PELDERIX.Mobile.Fragments.Login
             if (Engine.IsEmpty(txtPhone))
                 return;
 
-            mKode = Engine.GetRandom1(4);
+            // A second tap while the first request is pending sends the same code again.
+            if (mKode == "") mKode = Engine.GetRandom1(4);
             
             string result = await SQL.SendVerificationCode(GetPhone(), mKode);
             if (result == "Exist")

@@ -86,7 +86,7 @@ namespace PELDERIX.Mobile.Booking
                     DataSet ds = mAccount.Read(folderBooking, filename);
 
                     // A file that cannot be read is downloaded again once and read again; if it
-                    // still fails, Ds stays null and that entry is kept anyway.
+                    // still fails, Ds stays null and GetBookingData leaves that entry out.
                     if (ds == null)
                     {
                         //Download kalo booking yg ada di folder gak berhasil di read
@@ -130,11 +130,18 @@ namespace PELDERIX.Mobile.Booking
 
             var bookingListArr = new System.Collections.ArrayList();
 
-            // DownloadBooking may leave mBookingFilesColl null, and this loop does not guard
-            // against that.
+            // DownloadBooking leaves mBookingFilesColl null on any failure, such as a history that
+            // can't be had, which gives an empty list.
+            if (mBookingFilesColl == null)
+                return new TaxiBookingList[0];
+
             for (int i = 0; i < mBookingFilesColl.Length; i++)
             {
                 BookingFiles bookingFiles = mBookingFilesColl[i];
+                // A file that stays unreadable is left out, so the other bookings are still
+                // listed.
+                if (bookingFiles.Ds == null)
+                    continue;
                 string id_booking = bookingFiles.ID_Booking;
 
                 string kodeBooking = "";
@@ -310,8 +317,8 @@ namespace PELDERIX.Mobile.Booking
             taxiFind.ID_Vehicle_Type = id_vehicle_type;
 
             //TaxiResultSelected
-            TaxiResult taxiRes1 = GetTaxiResult(jam1, driver1, vehicle1, "", total1, id_rs_detail_item1);
-            TaxiResult taxiRes2 = GetTaxiResult(jam2, driver2, vehicle2, "", total2, id_rs_detail_item2);
+            TaxiResult taxiRes1 = GetTaxiResult(jam1, driver1, vehicle1, platNo1, total1, id_rs_detail_item1);
+            TaxiResult taxiRes2 = GetTaxiResult(jam2, driver2, vehicle2, platNo2, total2, id_rs_detail_item2);
 
             TaxiResultSelected taxiResultSelected = new TaxiResultSelected();
             taxiResultSelected.TaxiResult1 = taxiRes1;

@@ -60,6 +60,8 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             Base.TaxiBookingList[] listBookingColl = await booking.GetBookingData();
             listViewBooking.DividerHeight = 0;
             var adpTaxiBooking = new AdapterTaxiBookingList(this, listBookingColl, AdapterTaxiBookingList.ActivityMode.BookingList);
+            // A screen closed while the fetch ran has no OnDestroy left to stop these countdowns.
+            adpTaxiBooking.IsDestroyTimer = IsFinishing;
             listViewBooking.Adapter = adpTaxiBooking;
             // The list height is set from its children, so every row is laid out without the list
             // scrolling itself.

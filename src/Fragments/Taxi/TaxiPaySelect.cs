@@ -221,12 +221,12 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             base.OnPause();
         }
 
-        protected override void OnRestart()
+        protected override void OnResume()
         {
-            Engine.SetProgress("#OnRestart");
+            Engine.SetProgress("#OnResume");
             Engine.TimeDestroy(mLimitPay);
             StartLimit();
-            base.OnRestart();
+            base.OnResume();
         }
     }
 }

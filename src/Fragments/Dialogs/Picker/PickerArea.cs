@@ -33,9 +33,10 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		public static PickerArea NewInstance(string title)
 		{
 			Bundle args = new Bundle ();
-			// The title is kept in a field, not in the arguments bundle, so a recreated instance
-			// has a null title.
+			// The title is kept in a field, and the instance is retained when the activity is
+			// recreated, so the title stays.
 			var f = new PickerArea {
+				RetainInstance = true,
 				mTitle=title
 			};
 			return f;

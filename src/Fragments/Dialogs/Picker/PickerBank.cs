@@ -34,6 +34,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		{
 			Bundle args = new Bundle ();
 			var f = new PickerBank {
+				RetainInstance = true
 			};
 			return f;
 		}

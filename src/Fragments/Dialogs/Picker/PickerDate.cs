@@ -21,7 +21,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		// Create new DateFragments containing the dateSelected value
 		public static PickerDate NewInstance(Action<DateTime> onDateSelected, DateTime dateSelected)
 		{
-			return new PickerDate() { dateSelected = dateSelected, _dateSelectedHandler = onDateSelected };
+			return new PickerDate() { RetainInstance = true, dateSelected = dateSelected, _dateSelectedHandler = onDateSelected };
 		}
 
 		public override Dialog OnCreateDialog(Bundle savedInstanceState)

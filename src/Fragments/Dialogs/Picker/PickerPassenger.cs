@@ -46,9 +46,10 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		public static PickerPassenger NewInstance(string confirmText, TaxiFind taxiFind, TaxiPassenger taxiPassenger, int position)
 		{
 			Bundle args = new Bundle ();
-			// The fields are held on the instance and not in a bundle, so they are lost if the
-			// system recreates the fragment.
+			// The fields and OnSave are held on the instance and not in a bundle, so the instance
+			// is retained when the system recreates the activity.
 			var f = new PickerPassenger {
+				RetainInstance = true,
 				mConfirmText = confirmText,
 				mTaxiFind=taxiFind,
 				mTaxiPassenger=taxiPassenger,

@@ -46,6 +46,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		{
 			Bundle args = new Bundle ();
 			var f = new PickerPassengerCount {
+				RetainInstance = true,
 				mCount=count,
 				mPassengerType=passengerType
 			};
@@ -129,7 +130,9 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		private void IncPassenger(object sender, EventArgs e)
 		{
 			Engine.Vibrate (mActivity);
-			int count = Convert.ToInt32 (txtCount.Text.Trim ());
+			// Text that is not a number, such as a cleared box, counts as 0.
+			int count;
+			int.TryParse (txtCount.Text.Trim (), out count);
 			int unit = 1;
 			if (sender == imgDown)
 				unit = -1;
@@ -146,9 +149,11 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		private void btnSave_Click(object sender, EventArgs e)
 		{
 			Engine.Vibrate (mActivity);
-			// The count is parsed from the text box. Text that is not a number makes
-			// Convert.ToInt32 throw.
-			int count = Convert.ToInt32 (txtCount.Text.Trim ());
+			// The count is parsed from the text box. Text that is not a number counts as 0, and a
+			// typed count is kept between 0 and 3.
+			int count;
+			int.TryParse (txtCount.Text.Trim (), out count);
+			count = Math.Max (0, Math.Min (3, count));
 
 			if(OnSelect != null)
 				OnSelect(count);

@@ -24,7 +24,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 
         public static PickerTime NewInstance(Action<DateTime> onTimeSelected, DateTime timeSelected)
         {
-            var frag = new PickerTime { timeSelected = timeSelected, _timeSelectedHandler = onTimeSelected };
+            var frag = new PickerTime { RetainInstance = true, timeSelected = timeSelected, _timeSelectedHandler = onTimeSelected };
             return frag;
         }
 

@@ -51,8 +51,11 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Progress
 		{
 			Bundle args = new Bundle ();
 			// The values are set as fields on the instance and are not put into the arguments
-			// bundle, so a fragment the system recreates has them at their defaults.
+			// bundle, so the instance is retained when the system recreates the activity. Back
+			// and a tap outside close the dialog only when cancelling is allowed.
 			var f = new ProgressDlg {
+				RetainInstance = true,
+				Cancelable = isAllowCancel,
 				mTitle = title,
 				mProgress = progress,
 				IsAllowCancel=isAllowCancel
