@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
-using Newtonsoft.Json;
 using PELDERIX.Mobile.Base;
 using PELDERIX.Mobile.Booking;
 using Xunit;
@@ -86,16 +85,6 @@ namespace PELDERIX.Mobile.Tests
 
             Server.Stop();
             Assert.Empty(await Statuses());
-        }
-
-        static async Task<DataSet> Download(string id)
-        {
-            return JsonConvert.DeserializeObject<DataSet>(await Engine.DownloadWebServer("booking/read", id + ".txt"));
-        }
-
-        static async Task UploadCopy(DataSet file, string id)
-        {
-            Assert.True(await Engine.UploadWebServer("booking", id + ".txt", file.Tables.Cast<DataTable>().ToArray()));
         }
 
         static string[] Rows(DataSet file)

@@ -1,11 +1,9 @@
 using System;
 using System.Data;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 using Android.Widget;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace PELDERIX.Mobile.Tests
@@ -61,9 +59,9 @@ namespace PELDERIX.Mobile.Tests
         public async Task RecycledRowShowsAndOpensItsOwnBooking()
         {
             string id = Book();
-            DataSet file = JsonConvert.DeserializeObject<DataSet>(await Engine.DownloadWebServer("booking/read", id + ".txt"));
+            DataSet file = await Download(id);
             file.Tables["dtHD"].Rows[0]["TglLimit"] = DateTime.Now.AddMinutes(-1);
-            Assert.True(await Engine.UploadWebServer("booking", "1" + id + ".txt", file.Tables.Cast<DataTable>().ToArray()));
+            await UploadCopy(file, "1" + id);
             Phone.Back();
             Phone.Tap("btnBookingList");
             Phone.Wait(2);

@@ -1,9 +1,12 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 
 using Android.Host;
+using Newtonsoft.Json;
 using PELDERIX.Mobile;
 using PELDERIX.Mobile.Base;
 using Xunit;
@@ -100,6 +103,22 @@ namespace PELDERIX.Mobile.Tests
         {
             Phone.Top.RunOnUiThread(() => row.FindViewById<Android.Views.View>(id).PerformClick());
             Phone.Wait(0);
+        }
+
+        /// <summary>
+        /// The booking file the web server holds for this booking id.
+        /// </summary>
+        protected static async Task<DataSet> Download(string id)
+        {
+            return JsonConvert.DeserializeObject<DataSet>(await Engine.DownloadWebServer("booking/read", id + ".txt"));
+        }
+
+        /// <summary>
+        /// Uploads the file as the booking with this id, as the app uploads a booking.
+        /// </summary>
+        protected static async Task UploadCopy(DataSet file, string id)
+        {
+            Assert.True(await Engine.UploadWebServer("booking", id + ".txt", file.Tables.Cast<DataTable>().ToArray()));
         }
 
         protected string SmsCode(string tlp)
