@@ -26,7 +26,7 @@ namespace PELDERIX.Mobile.Fragments.Base
             RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(Resource.Layout.Dashboard);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Android.Graphics.Color.ParseColor("#1dc0dd"));

@@ -42,7 +42,7 @@ namespace PELDERIX.Mobile.Fragments.Login
             RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(Resource.Layout.Fragments_Login_SignIn);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Android.Graphics.Color.ParseColor("#1dc0dd"));

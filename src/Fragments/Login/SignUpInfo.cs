@@ -43,7 +43,7 @@ namespace PELDERIX.Mobile.Fragments.Login
 			RequestWindowFeature(WindowFeatures.NoTitle);
 			SetContentView (Resource.Layout.SignUpInfo);
 
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop) {
 				Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 				Window.SetStatusBarColor (Color.ParseColor("#1dc0dd"));
 			}

@@ -43,7 +43,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
             // The status bar colour can only be set from API 21 (Lollipop), and only once the
             // window draws the system bar background.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Color.ParseColor("#1dc0dd"));

@@ -46,7 +46,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             // Create your application here
             SetContentView(Resource.Layout.fragment_taxi_booking_status);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Color.ParseColor("#1dc0dd"));

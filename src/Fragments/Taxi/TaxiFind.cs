@@ -49,7 +49,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(Resource.Layout.TaxiFind);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Color.ParseColor("#1dc0dd"));

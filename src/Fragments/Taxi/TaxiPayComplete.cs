@@ -52,7 +52,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(resId);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Color.ParseColor("#1dc0dd"));

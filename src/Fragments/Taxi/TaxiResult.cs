@@ -45,7 +45,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(Resource.Layout.Fragments_Taxi_TaxiResult);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Android.Graphics.Color.ParseColor("#1dc0dd"));

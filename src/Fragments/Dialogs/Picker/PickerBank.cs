@@ -57,7 +57,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 			Dialog dialog = base.OnCreateDialog (savedInstanceState);		
 
 			dialog.Window.RequestFeature(WindowFeatures.NoTitle);
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop) {
 				dialog.Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 				dialog.Window.SetStatusBarColor (Color.ParseColor("#1dc0dd"));
 			}

@@ -69,7 +69,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 
 			dialog.Window.RequestFeature(WindowFeatures.NoTitle);
 
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop) {
 				dialog.Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 				dialog.Window.SetStatusBarColor (Android.Graphics.Color.ParseColor("#1dc0dd"));
 			}
