@@ -109,13 +109,13 @@ namespace PELDERIX.Mobile
         public static string GetRandom(int n)
         {
             string result = Random.Shared.Next(1, 10).ToString();
-            return result + GetRandom1(n - 1);
+            return result + GetRandomDigits(n - 1);
         }
 
         /// <summary>
         /// n random digits.
         /// </summary>
-        public static string GetRandom1(int n)
+        public static string GetRandomDigits(int n)
         {
             string result = "";
             for (int i = 0; i < n; i++)

@@ -30,7 +30,7 @@ namespace PELDERIX.Mobile.Adapter
 
             // First pass only counts kept entries to size the new list; both passes must use the
             // same filter rules.
-            var scndx = 0;
+            var count = 0;
             var isAllowCash = Base.mAccount.IsAllowCash;
             var isAllowCredit = Base.mAccount.IsAllowCredit;
             for (int i = 0; i < dataPaymentTypeColl.Count; i++)
@@ -43,13 +43,13 @@ namespace PELDERIX.Mobile.Adapter
                 if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "3" && !isAllowCredit)
                     continue;
 
-                scndx += 1;
+                count += 1;
             }
 
 
             // Capacity set to the counted number, e.g. types 1, 2 and 3 with cash disallowed give
             // 2.
-            mDataPaymentTypeColl = new List<DataPaymentType>(scndx);
+            mDataPaymentTypeColl = new List<DataPaymentType>(count);
             var j = 0;
             for (int i = 0; i < dataPaymentTypeColl.Count; i++)
             {

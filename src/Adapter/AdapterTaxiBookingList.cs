@@ -28,7 +28,7 @@ namespace PELDERIX.Mobile.Adapter
         public bool IsDestroyTimer;
 
         public event EventHandlerPayEnd OnPayEnd;
-        public event EventHandlerPayEnd OnPayApproveEnd;
+        public event EventHandlerPayApproveEnd OnPayApproveEnd;
         /// <summary>
         /// Starts as an empty array, so Count is zero rather than failing before the constructor
         /// assigns it.

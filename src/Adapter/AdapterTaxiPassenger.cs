@@ -69,8 +69,8 @@ namespace PELDERIX.Mobile.Adapter
                 txtPassenger.Clickable = txtPassRute.Clickable = imgEdit.Clickable = txtNo.Clickable = true;
                 if (isNew)
                 {
-                    imgEdit.Click += EditPassenger2;
-                    txtNo.Click += EdiPassenger1; txtPassenger.Click += EdiPassenger1; txtPassRute.Click += EdiPassenger1;
+                    imgEdit.Click += EditPassengerFromImage;
+                    txtNo.Click += EditPassengerFromText; txtPassenger.Click += EditPassengerFromText; txtPassRute.Click += EditPassengerFromText;
                 }
                 var textViewHolder = new TextViewHolder();
                 textViewHolder.txtNo = txtNo; textViewHolder.txtPassenger = txtPassenger; textViewHolder.txtTlp = txtPassRute;
@@ -78,12 +78,12 @@ namespace PELDERIX.Mobile.Adapter
             }
             return view;
         }
-        private void EdiPassenger1(object sender, EventArgs e)
+        private void EditPassengerFromText(object sender, EventArgs e)
         {
             var position = (int)((TextView)sender).Tag;
             EditPassenger(position);
         }
-        private void EditPassenger2(object sender, EventArgs e)
+        private void EditPassengerFromImage(object sender, EventArgs e)
         {
             var position = (int)((ImageView)sender).Tag;
             EditPassenger(position);

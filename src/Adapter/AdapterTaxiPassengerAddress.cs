@@ -109,10 +109,10 @@ namespace PELDERIX.Mobile.Adapter
                 var txtTo = view.FindViewById<TextView>(Resource.Id.txtTo);
                 var txtJam = view.FindViewById<EditText>(Resource.Id.txtJam);
                 var txtJamPrev = view.FindViewById<TextView>(Resource.Id.txtJamPrev);
-                var imgLogin = view.FindViewById<ImageView>(Resource.Id.imgLogo);
+                var imgLogo = view.FindViewById<ImageView>(Resource.Id.imgLogo);
                 if (position > 0)
                 {
-                    imgLogin.SetImageResource(Resource.Mipmap.arrow_left_green);
+                    imgLogo.SetImageResource(Resource.Mipmap.arrow_left_green);
                     // Rows after the first are the return leg and get the left-arrow icon.
                     txtRuteInfo.Text = "Kepulangan";
                 }

@@ -30,12 +30,12 @@ namespace PELDERIX.Mobile.Adapter
         public event EventHandlerSelected OnSelected;
 
         public AdapterTaxiRute(Android.App.Activity activity, TaxiFind taxiFind, TaxiResultSelected taxiResultSelected,
-            bool IsShowPrice)
+            bool isShowPrice)
         {
             mActivity = activity;
             mTaxiFind = taxiFind;
             mTaxiResultSelected = taxiResultSelected;
-            this.IsShowPrice = IsShowPrice;
+            IsShowPrice = isShowPrice;
         }
 
         #region Override BaseAdapter
@@ -64,7 +64,7 @@ namespace PELDERIX.Mobile.Adapter
             var tvJam = view.FindViewById<TextView>(Resource.Id.tvTanggal);
             var tvVehicle = view.FindViewById<TextView>(Resource.Id.tvIP);
             var tvPrice = view.FindViewById<TextView>(Resource.Id.tvStatus);
-            var imag = view.FindViewById<ImageView>(Resource.Id.imgIcon);
+            var imgIcon = view.FindViewById<ImageView>(Resource.Id.imgIcon);
 
             //1 kali Perjalanan
             var taxiResult = mTaxiResultSelected.TaxiResult1;
@@ -83,7 +83,7 @@ namespace PELDERIX.Mobile.Adapter
                 tanggal = mTaxiFind.Date2;
                 // Only the return row changes its icon; the outbound keeps the layout's
                 // default.
-                imag.SetImageResource(Resource.Drawable.ic_sync1);
+                imgIcon.SetImageResource(Resource.Drawable.ic_sync1);
             }
 
             var item = taxiResult;

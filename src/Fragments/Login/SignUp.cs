@@ -93,7 +93,7 @@ namespace PELDERIX.Mobile.Fragments.Login
                 return;
 
             // A second tap while the first request is pending sends the same code again.
-            if (mKode == "") mKode = Engine.GetRandom1(4);
+            if (mKode == "") mKode = Engine.GetRandomDigits(4);
             
             string result = await SQL.SendVerificationCode(GetPhone(), mKode);
             if (result == "Exist")

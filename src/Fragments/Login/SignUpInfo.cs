@@ -110,9 +110,9 @@ namespace PELDERIX.Mobile.Fragments.Login
 			// time. Nothing caps the number of tries, so a SignUp that never returns true keeps
 			// this handler looping.
 			while (isDone == false) {
-				// The id is the two-digit year, the two-digit month, then the GetRandom1(4)
+				// The id is the two-digit year, the two-digit month, then the GetRandomDigits(4)
 				// result, for example "2405" followed by that suffix.
-				id_customer = date.ToString ("yy") + date.ToString ("MM") + Engine.GetRandom1(4);
+				id_customer = date.ToString ("yy") + date.ToString ("MM") + Engine.GetRandomDigits(4);
 				isDone = await SQL.SignUp (id_customer, username, password, mTlp, this);
 			}
 			// The account is saved only after SignUp has returned true, and it saves the same id

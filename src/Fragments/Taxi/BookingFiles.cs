@@ -404,15 +404,15 @@ namespace PELDERIX.Mobile.Booking
         }
         private TaxiResult GetTaxiResult(DateTime jamBerangkat, string driver, string vehicle, string platNo, double total, string id_rs_detail_item)
         {
-            TaxiResult taxiRes1 = new TaxiResult();
-            taxiRes1.Id_RS_Detail_Item = id_rs_detail_item;
-            taxiRes1.JamBerangkat = jamBerangkat;
-            taxiRes1.Driver = driver;
-            taxiRes1.Vehicle = vehicle;
-            taxiRes1.PlatNo = platNo;
-            taxiRes1.Tarif = total;
+            TaxiResult taxiResult = new TaxiResult();
+            taxiResult.Id_RS_Detail_Item = id_rs_detail_item;
+            taxiResult.JamBerangkat = jamBerangkat;
+            taxiResult.Driver = driver;
+            taxiResult.Vehicle = vehicle;
+            taxiResult.PlatNo = platNo;
+            taxiResult.Tarif = total;
 
-            return taxiRes1;
+            return taxiResult;
         }
     }
 

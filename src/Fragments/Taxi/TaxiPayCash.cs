@@ -39,9 +39,9 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         void SetAdapterPaymentType()
         {
             // Expects the "mDataPayment" extra as a JSON DataPaymentType.
-            DataPaymentType dataBank = JsonConvert.DeserializeObject<DataPaymentType>(Intent.GetStringExtra("mDataPayment"));
+            DataPaymentType dataPaymentType = JsonConvert.DeserializeObject<DataPaymentType>(Intent.GetStringExtra("mDataPayment"));
             List<DataPaymentType> data = new List<DataPaymentType>(1);
-            data.Add(dataBank);
+            data.Add(dataPaymentType);
             List<DataPaymentType> lstData = data;
 
             listViewPaymentType.DividerHeight = 0;

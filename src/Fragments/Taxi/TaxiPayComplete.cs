@@ -88,11 +88,11 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         /// </summary>
         void StartLimitPay()
         {
-            DateTime TimeLimit = mBooking.TglLimit;
+            DateTime tglLimit = mBooking.TglLimit;
 
             //Time Limit
             mLimitPay = new TimeLimit();
-            mLimitPay.Load(TimeLimit, txtStatusLimit);
+            mLimitPay.Load(tglLimit, txtStatusLimit);
             mLimitPay.OnLimitTick += PayTick;
             mLimitPay.OnLimitEnd += PayEnd;
         }

@@ -144,9 +144,9 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
         private void PaymentTransfer()
         {
-            PickerBank pickeBankDlg = PickerBank.NewInstance();
-            pickeBankDlg.OnSelected += new PickerBank.EventHandlerSelected(PaymentTransfer);
-            pickeBankDlg.Show(SupportFragmentManager, "pickeBankDlg");
+            PickerBank pickerBankDlg = PickerBank.NewInstance();
+            pickerBankDlg.OnSelected += new PickerBank.EventHandlerSelected(PaymentTransfer);
+            pickerBankDlg.Show(SupportFragmentManager, "pickerBankDlg");
         }
 
         private void PaymentTransfer(DataBank dataBank)

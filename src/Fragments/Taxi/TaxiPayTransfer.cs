@@ -50,9 +50,9 @@ namespace PELDERIX.Mobile.Fragments.Taxi
 
         private void SelectBank(object sender, EventArgs e)
         {
-            PickerBank pickeBankDlg = PickerBank.NewInstance();
-            pickeBankDlg.OnSelected += new PickerBank.EventHandlerSelected(SelectBank);
-            pickeBankDlg.Show(SupportFragmentManager, "pickeBankDlg");
+            PickerBank pickerBankDlg = PickerBank.NewInstance();
+            pickerBankDlg.OnSelected += new PickerBank.EventHandlerSelected(SelectBank);
+            pickerBankDlg.Show(SupportFragmentManager, "pickerBankDlg");
         }
 
         private void SelectBank(DataBank dataBank)

@@ -100,16 +100,15 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		{
 			listViewGender.DividerHeight = 0;
 			var adapter = new AdapterGender (mActivity);
-			adapter.OnSelected += SelectArea;
+			adapter.OnSelected += SelectGender;
 			listViewGender.Adapter = adapter;
 			// The list height is made to fit all its rows.
 			Engine.SetListViewHeightBasedOnChildren (listViewGender);
 		}
 		/// <summary>
-		/// Despite its name, this handles the gender choice. It notifies subscribers and then
-		/// closes.
+		/// Notifies subscribers of the gender choice and then closes.
 		/// </summary>
-		private void SelectArea(DataGender dataGender)
+		private void SelectGender(DataGender dataGender)
 		{
 			if (OnSelected != null)
 				OnSelected (dataGender);
