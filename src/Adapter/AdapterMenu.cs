@@ -99,7 +99,7 @@ namespace PELDERIX.Mobile.Adapter
                 LinearLayout ln = view.FindViewById<LinearLayout>(Resource.Id.item_stock_menu);
                 TextView tv = view.FindViewById<TextView>(Resource.Id.lblstocklistitem);
                 ImageView iv = view.FindViewById<ImageView>(Resource.Id.iconstockitem);
-                tv.Text = _menuLeftArray[position].ToString().Trim();
+                tv.Text = _menuLeftArray[position].Trim();
                 iv.SetImageResource(_menuLeftArrayImg[position]);
 
                 // Dashboard starts highlighted before any tap.

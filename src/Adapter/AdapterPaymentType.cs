@@ -50,7 +50,6 @@ namespace PELDERIX.Mobile.Adapter
             // Capacity set to the counted number, e.g. types 1, 2 and 3 with cash disallowed give
             // 2.
             mDataPaymentTypeColl = new List<DataPaymentType>(count);
-            var j = 0;
             for (int i = 0; i < dataPaymentTypeColl.Count; i++)
             {
                 if (dataPaymentTypeColl[i].Id_Payment_Type.Trim() == "2" && !isAllowCash)
@@ -67,8 +66,6 @@ namespace PELDERIX.Mobile.Adapter
                     Nama = dataPaymentTypeColl[i].Nama,
                     Keterangan = dataPaymentTypeColl[i].Keterangan
                 });
-
-                j += 1;
             }
 
             Engine.SetProgress("#LEN : " + mDataPaymentTypeColl.Count.ToString());

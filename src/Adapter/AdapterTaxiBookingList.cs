@@ -147,15 +147,10 @@ namespace PELDERIX.Mobile.Adapter
                     txtRute.Text += " (PP)";
                 }
                 else txtRuteInfoTo.Visibility = ViewStates.Gone;
-                var view0 = txtNo;
-                var view1 = txtRute;
-                var view2 = txtRuteInfo;
-                var view3 = txtRuteInfoTo;
-                var view4 = txtStatus;
                 // Every clickable part of the row holds the boxed position, and SelectBooking
                 // reads it back as an int to find the booking.
                 panelLeft.Tag = panelRight.Tag = txtNo.Tag = txtRute.Tag = txtRuteInfo.Tag = txtRuteInfoTo.Tag = txtStatus.Tag = position;
-                panelLeft.Clickable = panelRight.Clickable = view4.Clickable = view3.Clickable = view2.Clickable = view1.Clickable = view0.Clickable = true;
+                panelLeft.Clickable = panelRight.Clickable = txtStatus.Clickable = txtRuteInfoTo.Clickable = txtRuteInfo.Clickable = txtRute.Clickable = txtNo.Clickable = true;
                 txtNo.Click += SelectBooking; txtRute.Click += SelectBooking; txtRuteInfo.Click += SelectBooking; txtRuteInfoTo.Click += SelectBooking; txtStatus.Click += SelectBooking; panelLeft.Click += SelectBooking; panelRight.Click += SelectBooking;
             }
             return view;

@@ -49,7 +49,7 @@ namespace PELDERIX.Mobile.Adapter
 
             if (view == null)
             {
-                view = convertView ?? mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterPassenger, parent, false);
+                view = mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterPassenger, parent, false);
             }
 
             var tvNo = view.FindViewById<TextView>(Resource.Id.tvMessage);

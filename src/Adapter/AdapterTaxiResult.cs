@@ -46,7 +46,7 @@ namespace PELDERIX.Mobile.Adapter
 
             if (isNew)
             {
-                view = convertView ?? mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiResult, parent, false);
+                view = mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiResult, parent, false);
             }
 
             var tvJam = view.FindViewById<TextView>(Resource.Id.tvNama);

@@ -58,7 +58,7 @@ namespace PELDERIX.Mobile.Adapter
             // between positions.
             if (view == null)
             {
-                view = convertView ?? mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiRute, parent, false);
+                view = mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiRute, parent, false);
             }
             var tvRute = view.FindViewById<TextView>(Resource.Id.tvRute);
             var tvJam = view.FindViewById<TextView>(Resource.Id.tvTanggal);
@@ -86,9 +86,8 @@ namespace PELDERIX.Mobile.Adapter
                 imgIcon.SetImageResource(Resource.Drawable.ic_sync1);
             }
 
-            var item = taxiResult;
-            var jamVehicle = item.JamBerangkat.ToString("HH:mm") + " | " + item.Vehicle.ToUpper();
-            var price = item.Tarif.ToString("#,##0");
+            var jamVehicle = taxiResult.JamBerangkat.ToString("HH:mm") + " | " + taxiResult.Vehicle.ToUpper();
+            var price = taxiResult.Tarif.ToString("#,##0");
 
             tvRute.Text = rute;
             // Day and month names come from the current culture.

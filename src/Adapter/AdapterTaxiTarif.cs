@@ -43,7 +43,7 @@ namespace PELDERIX.Mobile.Adapter
 
             if (view == null)
             {
-                view = convertView ?? mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiTarif, parent, false);
+                view = mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiTarif, parent, false);
             }
 
             // The same view ids are filled on every bind, so recycled rows are fully rewritten.

@@ -71,10 +71,9 @@ namespace PELDERIX.Mobile.Booking
 
                 //Persiapan
                 int index = 0;
-                int j = mBookingHistory.Count;
                 // The array is sized to the history count and filled in order, so index always
                 // matches i.
-                mBookingFilesColl = new BookingFiles[j];
+                mBookingFilesColl = new BookingFiles[mBookingHistory.Count];
 
                 //Signin booking yang ada
                 for (int i = 0; i < mBookingHistory.Count; i++)
@@ -101,7 +100,7 @@ namespace PELDERIX.Mobile.Booking
                     bookingFiles.ID_Booking = filename.Replace(".txt", "");
                     bookingFiles.Ds = ds;
 
-                    mBookingFilesColl.SetValue(bookingFiles, index);
+                    mBookingFilesColl[index] = bookingFiles;
                     index++;
                 }
             }
@@ -392,7 +391,7 @@ namespace PELDERIX.Mobile.Booking
                     //jam gak ada
                 }
 
-                taxiPassengerColl.SetValue(passenger, i);
+                taxiPassengerColl[i] = passenger;
             }
 
             return taxiPassengerColl;

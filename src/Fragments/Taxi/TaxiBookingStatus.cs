@@ -147,15 +147,12 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         {
             wv.Visibility = Android.Views.ViewStates.Visible;
 
-            // Both assignments above are overwritten. Only the width-based value below is used.
-            float dp = wv1.Height;
-            dp = 300;
             DisplayMetrics metrics = new DisplayMetrics();
             this.WindowManager.DefaultDisplay.GetMetrics(metrics);
 
             // The initial scale is a percentage of the screen width over 2000, e.g. 1080 px wide
             // gives 54.
-            dp = ((float)(metrics.WidthPixels / 2000.0f)) * 100;
+            float dp = (metrics.WidthPixels / 2000.0f) * 100;
             dp = (int)Math.Floor(dp);
 
             wv.SetInitialScale((int)dp);
@@ -166,8 +163,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
         private async Task SetAdapterBooking()
         {
             Engine.SetProgress("#U1");
-            Base.TaxiBookingList[] listBookingColl = null;
-            listBookingColl = new Base.TaxiBookingList[1];
+            Base.TaxiBookingList[] listBookingColl = new Base.TaxiBookingList[1];
             listBookingColl[0] = mBookingList;
             
             listViewBooking.DividerHeight = 0;

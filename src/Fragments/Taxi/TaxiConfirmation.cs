@@ -95,7 +95,7 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             // Each slot starts with the placeholder name "Fill Passenger" and "-" as phone, to be
             // filled in through the passenger adapter.
             for (int no = 1; no <= totPassenger; no++)
-                mTaxiPassengerColl.SetValue(AddPassenger(no, "1", "Fill Passenger", "-", "", "", "", ""), no - 1);
+                mTaxiPassengerColl[no - 1] = AddPassenger(no, "1", "Fill Passenger", "-", "", "", "", "");
         }
         /// <summary>
         /// Name and phone are trimmed, so null arguments throw. The address fields are stored as

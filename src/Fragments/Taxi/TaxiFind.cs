@@ -402,12 +402,12 @@ namespace PELDERIX.Mobile.Fragments.Taxi
                 return;
 
             Engine.SetProgress("#K2");
-            string id_from = txtID_From.Text.ToString().Trim();
-            string id_from_kode = txtID_From_Kode.Text.ToString().Trim();
-            string id_to = txtID_To.Text.ToString().Trim();
-            string id_to_kode = txtID_To_Kode.Text.ToString().Trim();
-            string ar_from = txtFrom.Text.ToString().Trim();
-            string ar_to = txtTo.Text.ToString().Trim();
+            string id_from = txtID_From.Text.Trim();
+            string id_from_kode = txtID_From_Kode.Text.Trim();
+            string id_to = txtID_To.Text.Trim();
+            string id_to_kode = txtID_To_Kode.Text.Trim();
+            string ar_from = txtFrom.Text.Trim();
+            string ar_to = txtTo.Text.Trim();
             DateTime date1 = Engine.ToDateTime(txtDate1.Text.Trim());
             // For one-way trips, date 2 and its label copy date 1, so TaxiFind always has both
             // set.

@@ -42,10 +42,9 @@ namespace PELDERIX.Mobile.Fragments.Taxi
             DataPaymentType dataPaymentType = JsonConvert.DeserializeObject<DataPaymentType>(Intent.GetStringExtra("mDataPayment"));
             List<DataPaymentType> data = new List<DataPaymentType>(1);
             data.Add(dataPaymentType);
-            List<DataPaymentType> lstData = data;
 
             listViewPaymentType.DividerHeight = 0;
-            AdapterPaymentType adapter = new AdapterPaymentType(this, lstData);
+            AdapterPaymentType adapter = new AdapterPaymentType(this, data);
             listViewPaymentType.Adapter = adapter;
             Engine.SetListViewHeightBasedOnChildren(listViewPaymentType);
         }

@@ -32,7 +32,6 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		}
 		public static PickerBank NewInstance()
 		{
-			Bundle args = new Bundle ();
 			var f = new PickerBank {
 				RetainInstance = true
 			};

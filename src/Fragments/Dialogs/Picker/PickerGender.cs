@@ -32,7 +32,6 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		}
 		public static PickerGender NewInstance(string title)
 		{
-			Bundle args = new Bundle ();
 			// The title is kept only in a field, and the instance is retained when the activity is
 			// recreated, so the title stays.
 			var f = new PickerGender {

@@ -45,7 +45,6 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		}
 		public static PickerPassenger NewInstance(string confirmText, TaxiFind taxiFind, TaxiPassenger taxiPassenger, int position)
 		{
-			Bundle args = new Bundle ();
 			// The fields and OnSave are held on the instance and not in a bundle, so the instance
 			// is retained when the system recreates the activity.
 			var f = new PickerPassenger {

@@ -44,7 +44,6 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
 		/// </summary>
 		public static PickerPassengerCount NewInstance(int count, PassengerEnum passengerType)
 		{
-			Bundle args = new Bundle ();
 			var f = new PickerPassengerCount {
 				RetainInstance = true,
 				mCount=count,

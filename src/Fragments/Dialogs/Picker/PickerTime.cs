@@ -13,7 +13,7 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Picker
     public class PickerTime : DialogFragment, TimePickerDialog.IOnTimeSetListener
     {
 
-        new public static readonly string TAG = "X:" + typeof(PickerTime).Name.ToUpper();
+        public static readonly string TAG = "X:" + typeof(PickerTime).Name.ToUpper();
 
         /// <summary>
         /// Starts as an empty delegate so OnTimeSet can call it without a null check.

@@ -49,7 +49,6 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Progress
 		/// </summary>
 		public static ProgressDlg NewInstance(string title, string progress, bool isAllowCancel)
 		{
-			Bundle args = new Bundle ();
 			// The values are set as fields on the instance and are not put into the arguments
 			// bundle, so the instance is retained when the system recreates the activity. Back
 			// and a tap outside close the dialog only when cancelling is allowed.
@@ -113,15 +112,12 @@ namespace PELDERIX.Mobile.Fragments.Dialogs.Progress
 		}
 		private void SetViewProgress()
 		{
-			int height = wv.Height;
-			float scale = 300;
-
 			DisplayMetrics metrics = new DisplayMetrics ();
 			mActivity.WindowManager.DefaultDisplay.GetMetrics (metrics);
 			// The scale is the screen width as a percentage of 1500 px. For example, 1080 px gives
 			// 72, which floors to 72.
-			scale = ((float)metrics.WidthPixels / (float)1500) * 100;
-			scale = (int)System.Math.Floor((double)scale);
+			float scale = ((float)metrics.WidthPixels / 1500) * 100;
+			scale = (int)System.Math.Floor(scale);
 
 			wv.SetInitialScale ((int)scale);
 			wv.SetBackgroundColor (Color.Transparent);
