@@ -52,22 +52,22 @@ namespace PELDERIX.Mobile.Adapter
             var tvJam = view.FindViewById<TextView>(Resource.Id.tvNama);
             var tvType = view.FindViewById<TextView>(Resource.Id.tvTlp);
             var tvTarif = view.FindViewById<TextView>(Resource.Id.tvStatus);
-            var tvTarifDiskon = view.FindViewById<TextView>(Resource.Id.tvAlamatTujuan);
+            var tvTarifNormal = view.FindViewById<TextView>(Resource.Id.tvAlamatTujuan);
             // The second fare is the normal one, drawn struck through beside the discounted fare.
-            tvTarifDiskon.PaintFlags = PaintFlags.StrikeThruText;
+            tvTarifNormal.PaintFlags = PaintFlags.StrikeThruText;
 
             var item = mTaxiResultColl[position];
             tvJam.Text = item.JamBerangkat.ToString("HH:mm");
             tvType.Text = item.Vehicle;
             // Example: 150000 shows as "150,000,-" where the group separator is a comma.
             tvTarif.Text = item.Tarif.ToString("#,##0") + ",-";
-            tvTarifDiskon.Text = item.TarifNormal.ToString("#,##0") + ",-";
+            tvTarifNormal.Text = item.TarifNormal.ToString("#,##0") + ",-";
 
             // Events
-            tvJam.Clickable = tvType.Clickable = tvTarif.Clickable = tvTarifDiskon.Clickable = true;
+            tvJam.Clickable = tvType.Clickable = tvTarif.Clickable = tvTarifNormal.Clickable = true;
             // The position is stored on every bind so a recycled row reports its current item, not
             // the one it was inflated for.
-            tvJam.Tag = tvType.Tag = tvTarif.Tag = tvTarifDiskon.Tag = position;
+            tvJam.Tag = tvType.Tag = tvTarif.Tag = tvTarifNormal.Tag = position;
             // Handlers are attached only once per inflated view; attaching on each bind would fire
             // SelectItem several times per tap.
             if (isNew)
@@ -75,7 +75,7 @@ namespace PELDERIX.Mobile.Adapter
                 tvJam.Click += SelectItem;
                 tvType.Click += SelectItem;
                 tvTarif.Click += SelectItem;
-                tvTarifDiskon.Click += SelectItem;
+                tvTarifNormal.Click += SelectItem;
             }
 
             return view;

@@ -61,7 +61,7 @@ namespace PELDERIX.Mobile.Adapter
                 view = mActivity.LayoutInflater.Inflate(Resource.Layout.AdapterTaxiRute, parent, false);
             }
             var tvRute = view.FindViewById<TextView>(Resource.Id.tvRute);
-            var tvJam = view.FindViewById<TextView>(Resource.Id.tvTanggal);
+            var tvTanggal = view.FindViewById<TextView>(Resource.Id.tvTanggal);
             var tvVehicle = view.FindViewById<TextView>(Resource.Id.tvIP);
             var tvPrice = view.FindViewById<TextView>(Resource.Id.tvStatus);
             var imgIcon = view.FindViewById<ImageView>(Resource.Id.imgIcon);
@@ -91,7 +91,7 @@ namespace PELDERIX.Mobile.Adapter
 
             tvRute.Text = rute;
             // Day and month names come from the current culture.
-            tvJam.Text = tanggal.ToString("dddd, dd MMMM yyyy");
+            tvTanggal.Text = tanggal.ToString("dddd, dd MMMM yyyy");
             tvVehicle.Text = jamVehicle;
             tvPrice.Text = price;
 
